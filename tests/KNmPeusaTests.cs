@@ -12,10 +12,10 @@ namespace KNmPeusaBD.Tests
 
         public KNmPeusaTests(AppServerFixture server) { this.server = server; }
 
-        KNmPeusa Connect(string password = AppServerFixture.Password, string address = null)
+        KNmPeusa Connect(string password = AppServerFixture.Password)
         {
             var client = new KNmPeusa();
-            client.Set_Appserver(address ?? server.Address, AppServerFixture.Service);
+            client.Set_Appserver(server.Address, AppServerFixture.Service);
             client.ProgramLogin(new object[] { AppServerFixture.User, password }, out _, out _);
             return client;
         }
@@ -59,7 +59,7 @@ namespace KNmPeusaBD.Tests
             using var client = Connect();
             object owner = "owner", parameters = new object[] { 1, "a" };
             Assert.Equal(new object[] { "clientes", -1, 0, "select", new object[] { 1, "a" }, "owner" },
-                client.AS_GetRecords("clientes", -1, out int recsOut, 0, "select", ref parameters, ref owner));
+                client.AS_GetRecords("clientes", -1, out _, 0, "select", ref parameters, ref owner));
             Assert.Equal("", parameters);
             Assert.Equal(new object[] { "pedidos", "owner" }, client.AS_GetParams("pedidos", ref owner));
             Assert.Equal(new object[] { "pedidos", 7, 1, "owner" }, client.AS_RowRequest("pedidos", 7, 1, ref owner));

@@ -85,7 +85,7 @@ namespace AppServer
                     : type == typeof(string) ? error : outArray;
                 reply.Add(new KeyValuePair<ParameterInfo, object>(p, value));
             }
-            return Message.CreateMessage(request.Version, Ns + "/IKNmPeusaWCF/" + name + "Response",
+            return Message.CreateMessage(request.Version, method.GetCustomAttribute<OperationContractAttribute>().ReplyAction,
                 new Reply(name, method.ReturnType, result, reply));
         }
 
