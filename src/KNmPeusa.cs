@@ -62,12 +62,19 @@ namespace KNmPeusaBD
 
         /// <summary>
         /// The values are stored so that a later reconnect can build an equal channel without the
-        /// caller's help.
+        /// caller's help. The channel being replaced is closed, or aborted when Close fails, as it
+        /// does after a lost connection.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                try { ((IClientChannel)com).Close(); }
+                catch (CommunicationException) { ((IClientChannel)com).Abort(); }
+                catch (TimeoutException) { ((IClientChannel)com).Abort(); }
+            }
             var serviceWrapper = new ServiceWrapper<IKNmPeusaWCF>(valueA, valueB);
 
             com = serviceWrapper.Channel;

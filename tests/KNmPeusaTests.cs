@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 
 namespace KNmPeusaBD.Tests
@@ -40,7 +42,10 @@ namespace KNmPeusaBD.Tests
             Assert.Equal(1, client.ProgramLogin(new object[] { "usuario", "mala" }, out _, out string error));
             Assert.Equal("Invalid user or password", error);
 
+            // A new Set_Appserver releases the session channel it replaces.
+            var replaced = (ICommunicationObject)typeof(KNmPeusa).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
             client.Set_Appserver("localhost:1", AppServerFixture.Service);
+            Assert.Equal(CommunicationState.Closed, replaced.State);
             Assert.Equal(0, client.ProgramLogin(new object[] { "usuario", "clave" }, out object output, out error));
             Assert.Equal(0, output);
             Assert.Contains("localhost:1", error);
