@@ -31,8 +31,8 @@ namespace KNmPeusaBD
         object g_data_in;
         object g_data_out;
         String g_Txterror;
-        String g_valueA;
-        String g_valueB;
+        String g_serverAddress;
+        String g_serviceName;
 
         /// <summary>
         /// Shown to COM callers in place of the WCF text when a call fails because of a timeout or
@@ -50,7 +50,7 @@ namespace KNmPeusaBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_serverAddress, g_serviceName);
 
             // Only a return of 1 counts as a failed login. ProgramLogin returns 0 when the
             // connection fails, so that case does not throw here.
@@ -61,14 +61,14 @@ namespace KNmPeusaBD
         }
 
         /// <summary>
-        /// The values are stored so that a later reconnect can build an equal channel without the
-        /// caller's help. The channel being replaced is closed, or aborted when Close fails, as it
-        /// does after a lost connection.
+        /// valueA is the server's host:port and valueB the service's name. The values are stored so
+        /// that a later reconnect can build an equal channel without the caller's help. The channel
+        /// being replaced is closed, or aborted when Close fails, as it does after a lost connection.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_serverAddress = valueA;
+            g_serviceName = valueB;
             if (com != null)
             {
                 try { ((IClientChannel)com).Close(); }
@@ -132,24 +132,24 @@ namespace KNmPeusaBD
             if ((CommandText == null)) { CommandText = ""; }
             // DBNull turns into "", which the branch below wraps, so the call sends { "" }.
             if ((Params is System.DBNull)) { Params = ""; }
-            object[] params_newVar;
+            object[] params_new;
 
             // A scalar such as 5 is sent as a one-element array { 5 }. An array is passed through
             // unchanged.
             if ((Params is object[]) && (!(Params is System.DBNull)))
             {
-                params_newVar = ((object[])(Params));
+                params_new = ((object[])(Params));
             }
             else
             {
-                params_newVar = new Object[1];
-                params_newVar[0] = Params;
+                params_new = new Object[1];
+                params_new[0] = Params;
             }
 
             object result;
             try
             {
-                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref params_newVar, ref OwnerData);
+                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref params_new, ref OwnerData);
                 // The caller's Params is always reset to "" after a successful call, so nothing
                 // the server changes in the array reaches the caller.
                 Params = "";
@@ -161,14 +161,14 @@ namespace KNmPeusaBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref params_newVar, ref OwnerData);
+                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref params_new, ref OwnerData);
                 Params = "";
                 return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref params_newVar, ref OwnerData);
+                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref params_new, ref OwnerData);
                 Params = "";
                 return result;
             }
