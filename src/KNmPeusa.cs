@@ -1,5 +1,4 @@
 using System;
-using System.Dynamic;
 using System.ServiceModel;
 using System.Runtime.InteropServices;
 
@@ -75,9 +74,7 @@ namespace KNmPeusaBD
                 catch (CommunicationException) { ((IClientChannel)com).Abort(); }
                 catch (TimeoutException) { ((IClientChannel)com).Abort(); }
             }
-            var serviceWrapper = new ServiceWrapper<IKNmPeusaWCF>(valueA, valueB);
-
-            com = serviceWrapper.Channel;
+            com = new ServiceWrapper<IKNmPeusaWCF>(valueA, valueB).Channel;
         }
 
         /// <summary>
@@ -129,16 +126,16 @@ namespace KNmPeusaBD
         /// </summary>
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
-            if ((CommandText == null)) { CommandText = ""; }
+            if (CommandText == null) { CommandText = ""; }
             // DBNull turns into "", which the branch below wraps, so the call sends { "" }.
-            if ((Params is System.DBNull)) { Params = ""; }
+            if (Params is System.DBNull) { Params = ""; }
             object[] params_new;
 
             // A scalar such as 5 is sent as a one-element array { 5 }. An array is passed through
             // unchanged.
-            if ((Params is object[]) && (!(Params is System.DBNull)))
+            if (Params is object[] && !(Params is System.DBNull))
             {
-                params_new = ((object[])(Params));
+                params_new = (object[])Params;
             }
             else
             {
@@ -184,8 +181,8 @@ namespace KNmPeusaBD
         public object AS_DataRequest(string ProviderName, object Data)
         {
             object[] data_new;
-            if (!(Data is System.DBNull)) { data_new = ((object[])(Data)); }
-            else { data_new = new Object[1]; data_new[0] = ""; };
+            if (!(Data is System.DBNull)) { data_new = (object[])Data; }
+            else { data_new = new Object[1]; data_new[0] = ""; }
             try
             {
                 return com.AS_DataRequest(ProviderName, data_new);
@@ -307,7 +304,7 @@ namespace KNmPeusaBD
             {
                 // Stored before the cast, so a later re-login replays this input even if this cast
                 // fails.
-                g_data_in = p_data_in; object[] datain_new = ((object[])(p_data_in));
+                g_data_in = p_data_in; object[] datain_new = (object[])p_data_in;
                 object[] a;
                 Int32 valor = com.ProgramLogin(datain_new, out a, out p_txtError);
                 p_data_out = a;
@@ -344,7 +341,7 @@ namespace KNmPeusaBD
 
             if (pDataIN is System.DBNull) { datain_new = new object[1]; datain_new[0] = ""; }
 
-            else { datain_new = ((object[])(pDataIN)); };
+            else { datain_new = (object[])pDataIN; }
 
             try
             {
@@ -424,7 +421,7 @@ namespace KNmPeusaBD
         {
             try
             {
-                object[] prog_new = ((object[])(pArrPrograma));
+                object[] prog_new = (object[])pArrPrograma;
                 object[] data_out;
                 com.BuscarPathProgramaArreglo(prog_new, pStParams, pStTipUsua, pStCodUsua, out data_out);
                 pDataOUT = data_out;
@@ -451,9 +448,8 @@ namespace KNmPeusaBD
         {
             try
             {
-                object[] datain_new = ((object[])(pDataIN));
-                Int32 valor = com.GenerarRMT(datain_new);
-                return valor;
+                object[] datain_new = (object[])pDataIN;
+                return com.GenerarRMT(datain_new);
             }
             catch (FaultException e)
             {
@@ -477,7 +473,7 @@ namespace KNmPeusaBD
         {
             try
             {
-                object[] datain_new = ((object[])(pDataIN));
+                object[] datain_new = (object[])pDataIN;
                 com.AsignaEmpresa(datain_new);
             }
             catch (FaultException e)
@@ -506,11 +502,11 @@ namespace KNmPeusaBD
         {
             try
             {
-                object[] datain_new = ((object[])(pDataIN));
+                object[] datain_new = (object[])pDataIN;
                 object[] data_out;
                 Int32 valor = com.EjecutarSQL(datain_new, out data_out, out pStError);
                 pDataOUT = data_out;
-                return (valor);
+                return valor;
             }
             catch (FaultException e)
             {
@@ -520,11 +516,11 @@ namespace KNmPeusaBD
             {
                 InicializaServer();
 
-                object[] datain_new = ((object[])(pDataIN));
+                object[] datain_new = (object[])pDataIN;
                 object[] data_out;
                 Int32 valor = com.EjecutarSQL(datain_new, out data_out, out pStError);
                 pDataOUT = data_out;
-                return (valor);
+                return valor;
 
             }
             catch (TimeoutException)
@@ -532,11 +528,11 @@ namespace KNmPeusaBD
 
                 InicializaServer();
 
-                object[] datain_new = ((object[])(pDataIN));
+                object[] datain_new = (object[])pDataIN;
                 object[] data_out;
                 Int32 valor = com.EjecutarSQL(datain_new, out data_out, out pStError);
                 pDataOUT = data_out;
-                return (valor);
+                return valor;
             }
             catch (Exception e)
             {
@@ -549,11 +545,11 @@ namespace KNmPeusaBD
         {
             try
             {
-                object[] datain_new = ((object[])(pDataIn));
+                object[] datain_new = (object[])pDataIn;
                 object[] data_out;
                 Int32 valor = com.ManageTransaction(datain_new, out data_out, out pStError);
                 pDataOut = data_out;
-                return (valor);
+                return valor;
 
             }
             catch (FaultException e)
