@@ -305,9 +305,9 @@ namespace KNmPeusaBD
                 // Stored before the cast, so a later re-login replays this input even if this cast
                 // fails.
                 g_data_in = p_data_in; object[] datain_new = (object[])p_data_in;
-                object[] a;
-                Int32 valor = com.ProgramLogin(datain_new, out a, out p_txtError);
-                p_data_out = a;
+                object[] data_out;
+                Int32 valor = com.ProgramLogin(datain_new, out data_out, out p_txtError);
+                p_data_out = data_out;
                 return valor;
             }
             catch (FaultException e)
